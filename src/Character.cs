@@ -31,11 +31,11 @@ public class Character : MonoBehaviour {
 		}
 
 		expressionSwitcher.Show((int)expression);
-		if (expression != CharacterExpression.Normal) {
+		if (expression != CharacterExpression.NORMAL) {
 			// Non-normal expressions revert to Normal after 1.6 seconds; Normal itself needs no
 			// timer.
 			waitTimer = FennetoTween.DelayedCall(1.6f, () => {
-				expressionSwitcher.Show((int)CharacterExpression.Normal);
+				expressionSwitcher.Show((int)CharacterExpression.NORMAL);
 			});
 		}
 	}

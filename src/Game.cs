@@ -174,6 +174,8 @@ public class Game {
             case GameAchievements.HardBoiled: return "ACHIEVEMENT_ID_HARD_BOILED";
             case GameAchievements.HighFive: return "ACHIEVEMENT_ID_HIGH_FIVE";
             case GameAchievements.PancakeMaster: return "ACHIEVEMENT_ID_PANCAKE_MASTER";
+            case GameAchievements.BedtimeNormal: return "ACHIEVEMENT_ID_BEDTIME_NORMAL";
+            case GameAchievements.BedtimeHard: return "ACHIEVEMENT_ID_BEDTIME_HARD";
         }
 
         return string.Empty;

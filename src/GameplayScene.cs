@@ -557,6 +557,8 @@ public class GameplayScene : Scene
         (
             "uc yoshzenkai", "uc yoshkorede", "uc mottoasobu"
         ));
+
+        Game.Save();
     }
 
     private MarkIcon GetMarkIcon(string name)

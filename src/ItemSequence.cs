@@ -240,7 +240,7 @@ public class ItemSequence
             Item item = itemList[i];
             // Speed is scaled by 60 so that a speed of 1 moves one unit per frame at 60 fps,
             // independent of the actual frame rate.
-            item.transform.localPosition += (Vector3.down * Setting.speed * 60f * Time.deltaTime);
+            item.transform.localPosition += (Vector3.down * itemManager.speed * 60f * Time.deltaTime);
 
             if (item.IsCollideWithPlate)
             {

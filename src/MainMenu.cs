@@ -30,6 +30,11 @@ public class MainMenu : Scene
 
         FennetoTween.AlphaFromTo(creditText.GetComponent<Text>(), 2f, 0f, 1f);
 
+        if (clearData)
+        {
+            PlayerPrefs.DeleteAll();
+        }
+
         // load persistence
         Game.Load();
 

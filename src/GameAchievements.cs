@@ -1,0 +1,11 @@
+public enum GameAchievements
+{
+    Hardcore,
+    LevelUp,
+    Commoner,
+    HardBoiled,
+    HighFive,
+    PancakeMaster,
+    BedtimeNormal,
+    BedtimeHard
+}

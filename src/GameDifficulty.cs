@@ -1,0 +1,5 @@
+public enum GameDifficulty
+{
+    Normal,
+    Hard
+}
