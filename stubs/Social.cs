@@ -34,6 +34,7 @@ namespace UnityEngine
 
         public static void ShowAchievementsUI()
         {
+            Console.WriteLine("[play games] achievements:");
             foreach (var a in achievements) Console.WriteLine("[play games] achievement " + a.Key + ": " + a.Value);
         }
     }

@@ -20,6 +20,7 @@ public abstract class GameTest : IDisposable
     protected GameTest()
     {
         NewRun();
+        UnityEngine.Random.InitState(1);
         Console.SetOut(printed);
         Host.Start();
     }
@@ -64,12 +65,12 @@ public abstract class GameTest : IDisposable
     }
 
     /// <summary>
-    /// Runs frames until the text is printed, at most the given seconds.
+    /// Runs frames until the text has been printed that many times, at most a minute.
     /// </summary>
-    protected void WaitFor(string text, float seconds = 60)
+    protected void WaitFor(string text, int times = 1)
     {
-        for (float t = 0; t < seconds && !Printed.Contains(text); t += Host.Frame) Engine.Step(Host.Frame);
-        Assert.Contains(text, Printed);
+        for (float t = 0; t < 60 && Count(Printed, text) < times; t += Host.Frame) Engine.Step(Host.Frame);
+        Assert.Equal(times, Count(Printed, text));
     }
 
     protected static int Count(string text, string part)
