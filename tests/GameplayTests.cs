@@ -68,18 +68,13 @@ public class GameplayTests : GameTest
         bool left = item.position.x < 0;
         Assert.Contains(item.position.x, left ? new[] { -300f, -150f } : new[] { 300f, 150f });
         Assert.NotNull(GameObject.Find(left ? "LeftExclamation" : "RightExclamation"));
-        Assert.Equal(Item(item).ItemName, "Pancake");
+        Assert.Equal("Pancake", item.GetComponent<Item>().ItemName);
 
         float y = item.position.y;
         Run("wait 0.5");
         Assert.InRange(y - item.position.y, 58, 62);
         Run("wait 0.6");
         Assert.Equal(2, Enumerable.Range(0, Items.transform.childCount).Count(i => Items.transform.GetChild(i).position.x < 0 == left));
-    }
-
-    private static Item Item(Transform t)
-    {
-        return t.GetComponent<Item>();
     }
 
     [Fact]
