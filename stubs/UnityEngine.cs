@@ -395,13 +395,14 @@ namespace UnityEngine
         {
             List<BoxCollider2D> boxes = objects.Where(o => o.activeInHierarchy)
                 .SelectMany(o => o.components.OfType<BoxCollider2D>()).Where(b => b.enabled).ToList();
+            HashSet<BoxCollider2D> bodies = boxes.Where(b => b.GetComponent<Rigidbody2D>() != null).ToHashSet();
             var now = new HashSet<(BoxCollider2D, BoxCollider2D)>();
             for (int i = 0; i < boxes.Count; i++)
             {
                 for (int j = i + 1; j < boxes.Count; j++)
                 {
                     BoxCollider2D a = boxes[i], b = boxes[j];
-                    if ((a.isTrigger || b.isTrigger) && (a.GetComponent<Rigidbody2D>() != null || b.GetComponent<Rigidbody2D>() != null) && a.Overlaps(b))
+                    if ((a.isTrigger || b.isTrigger) && (bodies.Contains(a) || bodies.Contains(b)) && a.Overlaps(b))
                     {
                         now.Add(a.id < b.id ? (a, b) : (b, a));
                     }
