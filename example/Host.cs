@@ -63,8 +63,9 @@ public static class Host
                 break;
             case "hand":
                 // The hand animation moves the plate to its other lane, then its event switches the hand.
-                float[] lane = lanes[words[1] == "RightHand" ? "RightPlate" : "LeftPlate"];
-                Transform plate = GameObject.Find(words[1] == "RightHand" ? "RightPlate" : "LeftPlate").transform;
+                string plateName = words[1] == "RightHand" ? "RightPlate" : "LeftPlate";
+                float[] lane = lanes[plateName];
+                Transform plate = GameObject.Find(plateName).transform;
                 plate.localPosition = new Vector3(plate.localPosition.x == lane[0] ? lane[1] : lane[0], plate.localPosition.y, 0);
                 GameObject.Find("Character").SendMessage("SwitchHand", words[1]);
                 break;

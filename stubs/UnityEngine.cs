@@ -526,11 +526,12 @@ namespace UnityEngine
         public static T Load<T>(string path) where T : Object
         {
             if (typeof(T) == typeof(GameObject)) return Engine.Prefab(path) as T;
-            if (!loaded.TryGetValue(typeof(T).Name + ":" + path, out Object asset))
+            string key = typeof(T).Name + ":" + path;
+            if (!loaded.TryGetValue(key, out Object asset))
             {
                 asset = (Object)Activator.CreateInstance(typeof(T), true);
                 asset.name = path.Substring(path.LastIndexOf('/') + 1);
-                loaded[typeof(T).Name + ":" + path] = asset;
+                loaded[key] = asset;
                 Engine.Send(asset, "OnEnable");
             }
             return (T)asset;
