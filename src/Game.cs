@@ -277,10 +277,11 @@ public class Game {
             LeaderboardCollection.Public,
             LeaderboardTimeSpan.AllTime,
             (LeaderboardScoreData data) => {
-            Debug.Log("Formatted Score: " + data.PlayerScore.formattedValue);
-            // Parses the formatted text, so any formatting such as separators would make int.Parse
-            // throw.
-            callback(int.Parse(data.PlayerScore.formattedValue));
+            // A player with no entry yet has no score, which counts as 0; the raw value is read, as
+            // the formatted text may hold separators.
+            long score = data.PlayerScore == null ? 0 : data.PlayerScore.value;
+            Debug.Log("Score: " + score);
+            callback((int)score);
         });
     }
 

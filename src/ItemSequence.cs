@@ -112,6 +112,8 @@ public class ItemSequence
             // register.
             item.SetColliderHeight(isLastItem ? 20 : 2);
             item.Reset();
+            // A reused item that missed before is a new item, so its next miss counts again.
+            if (lastWrongItem == item) lastWrongItem = null;
 
             itemList.Add(item);
 
@@ -248,7 +250,7 @@ public class ItemSequence
                 
                 // No catch event is sent for the final item; that catch is reported through
                 // CompleteSequence instead.
-                if(itemList.Count > 0)
+                if(itemList.Count > 0 || itemQueue.Count > 0)
                 {
                     Scene.SendEvent("CollideWithPlate:" + targetPlate.name);
                 }
@@ -274,9 +276,9 @@ public class ItemSequence
                 }
             }
 
-            // Checked inside the loop, so it fires on the frame the last item is removed, whether
-            // it was caught or fell off screen.
-            if(itemList.Count == 0)
+            // Checked inside the loop once the queue is empty, so it fires on the frame the final
+            // item is removed, whether it was caught or fell off screen.
+            if(itemList.Count == 0 && itemQueue.Count == 0)
             {
                 Debug.Log("Executing onComplete sequence for " + targetPlate.name);
                 FennetoTween.DelayedCall(0.1f, CompleteSequence);

@@ -45,8 +45,10 @@ public class MarkIcon : MonoBehaviour
 
     public void ShowGoodSign()
     {
-        // Cancels a pending blank from an earlier call so it cannot clear this sign early.
+        // Cancels a pending blank or cool-sign rise from an earlier call so it cannot clear or
+        // lift this sign; a rise cut short leaves the sign where it was, so it goes back.
         DestroyRunningTween();
+        textSign.transform.localPosition = defaultTextSignPosition;
 
         transform.position = target.position;
 
@@ -72,12 +74,12 @@ public class MarkIcon : MonoBehaviour
         starsParticle.Play();
         bonusText.StartAnimate();
 
-        RezTween.MoveBy(textSign.gameObject, 0.5f, "y:180", "delay:0.5", "ease:spring")
-            .OnComplete = () => {
-                textSign.Show(0);
-                // Undoes the 180 rise so the next sign appears at its original spot.
-                textSign.transform.localPosition = defaultTextSignPosition;
-            };
+        runningTween = RezTween.MoveBy(textSign.gameObject, 0.5f, "y:180", "delay:0.5", "ease:spring");
+        runningTween.OnComplete = () => {
+            textSign.Show(0);
+            // Undoes the 180 rise so the next sign appears at its original spot.
+            textSign.transform.localPosition = defaultTextSignPosition;
+        };
     }
 
     private void DestroyRunningTween()

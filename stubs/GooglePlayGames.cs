@@ -33,12 +33,12 @@ namespace GooglePlayGames
             Console.WriteLine("[play games] leaderboard " + leaderboardID + ": " + best);
         }
 
-        // Answers with the player's best score reported to the leaderboard, 0 when none.
+        // Answers with the player's best score reported to the leaderboard, no score when none.
         public void LoadScores(string leaderboardID, BasicApi.LeaderboardStart start, int rowCount, BasicApi.LeaderboardCollection collection,
             BasicApi.LeaderboardTimeSpan timeSpan, Action<BasicApi.LeaderboardScoreData> callback)
         {
-            Social.bestScores.TryGetValue(leaderboardID, out long best);
-            callback(new BasicApi.LeaderboardScoreData { PlayerScore = new Score { value = best } });
+            bool found = Social.bestScores.TryGetValue(leaderboardID, out long best);
+            callback(new BasicApi.LeaderboardScoreData { PlayerScore = found ? new Score { value = best } : null });
         }
     }
 }

@@ -57,7 +57,5 @@ namespace UnityEngine.SocialPlatforms
     public class Score
     {
         public long value;
-
-        public string formattedValue { get { return value.ToString(); } }
     }
 }

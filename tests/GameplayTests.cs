@@ -109,6 +109,29 @@ public class GameplayTests : GameTest
     }
 
     [Fact]
+    public void ItemsCaughtOneAtATimeScoreAndAReusedItemMissesAgain()
+    {
+        ToRound();
+        // The first stacks all miss, so the left side's items wait in its pool.
+        Find<Transform>("LeftSpawn0").localPosition = new Vector3(-150, 600, 0);
+        Find<Transform>("RightSpawn0").localPosition = new Vector3(150, 600, 0);
+        Run("click Start");
+        WaitFor("Start sequence", 2);
+
+        // Then each lands on the right plate before the next one spawns, but for the last, which
+        // is the one that missed last before.
+        Find<Transform>("LeftSpawn0").localPosition = Find<Transform>("LeftSpawn1").localPosition = new Vector3(-150, 60, 0);
+        Run("hand RightHand");
+        WaitFor("[sound] pickup", 5);
+        Run("hand RightHand");
+        WaitFor("Executing onComplete sequence for RightPlate", 2);
+        Run("wait 0.2");
+        Assert.Equal(5, Find<Transform>("RightPlate").childCount);
+        Assert.Equal("5", Shown("Counter"));
+        Assert.Equal("MarkWrong", Shown("LeftMark"));
+    }
+
+    [Fact]
     public void EverySpeedBorderPointsTheFallAndTheStackGrowUpToTheCap()
     {
         ToRound();
