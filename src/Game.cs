@@ -24,7 +24,7 @@ public class Game {
     // How much exp will be added per delivered orders
     public const int expIncrementValue = 2;
 
-    // How many play needed?
+    // How many Normal plays unlock Hard
     public const int playCountRequiredToUnlockHard = 1;
 
     public static int exp = 0;

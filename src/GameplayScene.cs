@@ -500,9 +500,9 @@ public class GameplayScene : Scene
 
     private void MarkGoodCatch(bool playSFX = true)
     {
-        // Every call gives two exp, whether or not it plays the sound, so a failed stack also
-        // earns exp.
-        exp += 2;
+        // Every call gives the exp increment, whether or not it plays the sound, so a failed stack
+        // also earns exp.
+        exp += Game.expIncrementValue;
 
         if (playSFX)
         {
@@ -524,9 +524,9 @@ public class GameplayScene : Scene
         string unlockedDiff = string.Empty;
         if (Game.selectedDifficulty == GameDifficulty.Normal)
         {
-            // Hard mode unlocks once, at the end of a Normal round when normalPlayCount is at
-            // least one; unlockedHard guards against repeating it.
-            if (Game.normalPlayCount >= 1)
+            // Hard mode unlocks once, at the end of a Normal round when normalPlayCount has
+            // reached the required count; unlockedHard guards against repeating it.
+            if (Game.normalPlayCount >= Game.playCountRequiredToUnlockHard)
             {
                 if (Game.unlockedHard == 0)
                 {
