@@ -225,8 +225,7 @@ public class Game {
     public static void ShowLeaderboard(GameDifficulty gameDifficulty) {
         // Signs in first if needed; if sign-in fails nothing is shown.
         RequireSignIn(() => {
-            var play = PlayGamesPlatform.Instance;
-            play.ShowLeaderboardUI(GetLeaderboardID(gameDifficulty));
+            PlayGamesPlatform.Instance.ShowLeaderboardUI(GetLeaderboardID(gameDifficulty));
         });
     }
 

@@ -178,8 +178,7 @@ public class ItemSequence
     {
         for (int i = 0; i < itemList.Count; i++)
         {
-            Item item = itemList[i];
-            AddToObjectPool(item);
+            AddToObjectPool(itemList[i]);
         }
 
         if (OnComplete != null) OnComplete();
@@ -207,8 +206,7 @@ public class ItemSequence
     {
         if(objectPool.Count > 0)
         {
-            GameObject gameObject = objectPool.Dequeue();
-            return gameObject;
+            return objectPool.Dequeue();
         }
 
         return null;
