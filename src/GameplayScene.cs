@@ -36,7 +36,7 @@ public class GameplayScene : Scene
     
     private bool isOpen;
     private bool _paused;
-    private int _count;
+    private int _score;
     private int _time;
     private float timeElapsed;
     private float baseSpeed = 1f;
@@ -86,12 +86,12 @@ public class GameplayScene : Scene
     {
         get
         {
-            return _count;
+            return _score;
         }
         set
         {
-            _count = value;
-            counterText.text = _count + string.Empty;
+            _score = value;
+            counterText.text = _score.ToString();
 
             // Every score change re-checks the difficulty threshold, including resets to 0.
             UpdateGameParameters();
